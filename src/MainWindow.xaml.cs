@@ -168,6 +168,7 @@ namespace PaperLookingOSD
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            runningCheck();
             // OnLoaded needs the native handle, which exists only once the window has loaded.
             OnLoaded(null, null);
             // Offset 120,120 on the 3200x1800 base, scaled to the screen; at 0.5 scale that is
