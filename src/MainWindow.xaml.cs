@@ -17,7 +17,7 @@ namespace PaperLookingOSD
 
         /// <summary>
         /// Display time in milliseconds; used both as the timer interval that closes the window and
-        /// as the sleep length on the existing-application path.
+        /// as the wait before closing on the existing-application path.
         /// </summary>
         public static readonly int SHOW_TIME_LENGTH = 2500;
 
@@ -160,6 +160,9 @@ namespace PaperLookingOSD
             }
             if (!isNoRunning)
             {
+                // Not owned here: only the handle is closed, so OnClosed does not release it.
+                launchMutex?.Close();
+                launchMutex = null;
                 this.Close();
             }
         }
@@ -221,11 +224,14 @@ namespace PaperLookingOSD
 
         protected override void OnClosed(EventArgs e)
         {
-            // Released only if a mutex was created.
+            // Released only if a mutex was created; its handle is closed so that the next notice
+            // can create it again.
             if(launchMutex != null)
             {
                 launchMutex.ReleaseMutex();
+                launchMutex.Close();
             }
+            SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
             base.OnClosed(e);
         }
     }

@@ -20,7 +20,7 @@ namespace PaperLookingOSD
         ///  注意STAThread特性标识，否则事件无法响应
         /// </summary>
         [STAThread]
-        private static void OSDThread()
+        private static void OSDThread(object bEnabled)
         {
             try
             {
@@ -31,7 +31,7 @@ namespace PaperLookingOSD
                     // create the Application object
                     Application app = new Application();
                     app.ShutdownMode = ShutdownMode.OnExplicitShutdown;
-                    if (m_bEnabled == true)
+                    if ((Boolean)bEnabled == true)
                     {
                         MainWindow clThis = new MainWindow(true);
                         app.Run(clThis);
@@ -45,13 +45,13 @@ namespace PaperLookingOSD
                 else
                 {
                     // When an Application already exists, Invoke on this new thread's own
-                    // dispatcher runs synchronously, and Sleep blocks that thread while the window
+                    // dispatcher runs synchronously, and a frame pumps that thread while the window
                     // is shown, before closing it.
                     Dispatcher dispApp = Dispatcher.CurrentDispatcher;
                     Dispatcher.CurrentDispatcher.Invoke(new Action(() =>
                     {
                         MainWindow clThis;
-                        if (m_bEnabled == true)
+                        if ((Boolean)bEnabled == true)
                         {
                             clThis = new MainWindow(true);
                         }
@@ -60,7 +60,9 @@ namespace PaperLookingOSD
                             clThis = new MainWindow(false);
                         }
                         clThis.Show();
-                        Thread.Sleep(MainWindow.SHOW_TIME_LENGTH);
+                        DispatcherFrame frame = new DispatcherFrame();
+                        new DispatcherTimer(TimeSpan.FromMilliseconds(MainWindow.SHOW_TIME_LENGTH), DispatcherPriority.Normal, (s, e) => frame.Continue = false, dispApp);
+                        Dispatcher.PushFrame(frame);
                         clThis.Close();
                     }));
                 }
@@ -75,8 +77,8 @@ namespace PaperLookingOSD
 
         /// <summary>
         /// Any text other than a boolean string, including null, leaves the flag false and shows
-        /// the off icon. The flag is static, so a second call before the thread reads it can change
-        /// which icon the first call shows.
+        /// the off icon. The flag is handed to the thread as it starts, so a later call cannot change
+        /// which icon this call shows.
         /// </summary>
         public static int EntryPoint(string strEnable)
         {
@@ -85,7 +87,7 @@ namespace PaperLookingOSD
             Thread thdOSD = new Thread(OSDThread);
             // STA is required for the WPF window on the new thread.
             thdOSD.SetApartmentState(ApartmentState.STA);
-            thdOSD.Start();
+            thdOSD.Start(m_bEnabled);
             // Always returns 0, before the notice is shown.
             return 0;
         }
