@@ -80,7 +80,7 @@ namespace PaperLookingOSD
         
         private System.Threading.Mutex launchMutex;
         
-        private DispatcherTimer _viewClock;
+        private DispatcherTimer dispatcherTimer;
         private bool m_bEnable = false;
         
         /// <summary>
@@ -110,10 +110,10 @@ namespace PaperLookingOSD
             // showing.
             SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEvents_DisplaySettingsChanged);
 
-            _viewClock = new DispatcherTimer();  
-            _viewClock.Tick += new EventHandler(dispatcherTimer_Tick);  
+            dispatcherTimer = new DispatcherTimer();  
+            dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);  
             // 2500 ms, so the window closes two and a half seconds after the panel loads.
-            _viewClock.Interval = new TimeSpan(0, 0, 0, 0,SHOW_TIME_LENGTH);  
+            dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0,SHOW_TIME_LENGTH);  
             
 
         }
@@ -205,8 +205,8 @@ namespace PaperLookingOSD
             catch (Exception e1)
             { }
             // Stopping first restarts the full interval if the panel loads more than once.
-            _viewClock.Stop();
-            _viewClock.Start();
+            dispatcherTimer.Stop();
+            dispatcherTimer.Start();
         }
 
 
@@ -218,7 +218,7 @@ namespace PaperLookingOSD
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
             // Stopped so that Close runs only once.
-            _viewClock.Stop();
+            dispatcherTimer.Stop();
             Close();
         }
 
